@@ -1,0 +1,191 @@
+using System;
+using System.IO;
+
+namespace BootLoader
+{
+    /// <summary>
+    /// Holds a flat image of an Intel HEX file, with unwritten bytes set to 0xFF, and serves it in
+    /// fixed-size blocks.
+    /// </summary>
+    internal class HexFile
+    {
+        private int BLOCK_SIZE, INDEX, MAX_ADDRESS;
+        private StreamReader stream;
+        private byte[] DATA, START_DATA;
+        
+        public HexFile(int blocks, StreamReader stream)
+        {
+
+            this.BLOCK_SIZE = blocks;
+            this.stream = stream;
+            this.INDEX = 0;
+            this.START_DATA = new byte[4];
+            // The image size has to be known before allocation, so the file is read twice: once
+            // for size and once for content.
+            this.setMaxAddress();
+
+            this.DATA = new byte[MAX_ADDRESS];
+            for (int i = 0; i < MAX_ADDRESS; i++)
+            {
+                DATA[i] = 0xFF;
+            }
+
+            this.ParseFile();
+        }
+
+        private void ParseFile() 
+        {
+            string line;
+            StreamReader stream = this.stream;
+            stream.BaseStream.Seek(0, SeekOrigin.Begin);
+
+            line = stream.ReadLine();
+            while (line != null) 
+            {
+                int bytecount = int.Parse(line.Substring(1, 2),System.Globalization.NumberStyles.HexNumber);
+			    int address = int.Parse(line.Substring(3, 4),System.Globalization.NumberStyles.HexNumber);
+                string recordtype;
+
+			    // Only data records (type 00) are stored; extended-address and end records are
+			    // skipped, so addresses cannot go past 0xFFFF.
+			    if (String.Compare(line.Substring(7,2),"00")==0) 
+			    {
+				    recordtype=line.Substring(9,bytecount*2);
+				    int j=0;
+				    for (int i=0; i < recordtype.Length; i+=2)
+				    {
+					    DATA[address+j]=Convert.ToByte(int.Parse(recordtype.Substring(i,2),System.Globalization.NumberStyles.HexNumber));
+					    j++;
+				    }
+			    }
+                line = stream.ReadLine();
+            }
+
+            // The first four bytes are saved for the start packet before being replaced by fixed
+            // bytes, so they are written last.
+            Array.Copy(DATA,0,START_DATA,0,4);
+            DATA[0] = 0x81;
+            DATA[1] = 0xEF;
+            DATA[2] = 0x7E;
+            DATA[3] = 0xF0;
+        }
+
+        private void setMaxAddress() 
+        {
+            string line;
+		    StreamReader stream = this.stream;
+            int bytecount, address;
+
+            stream.BaseStream.Seek(0, SeekOrigin.Begin);
+            line = stream.ReadLine();
+            while (line != null)
+            {
+                if (String.Compare(line.Substring(7, 2), "00") == 0)
+                {
+                    bytecount = int.Parse(line.Substring(1, 2), System.Globalization.NumberStyles.HexNumber);
+                    address = int.Parse(line.Substring(3, 4), System.Globalization.NumberStyles.HexNumber);
+
+                    if (address >= this.MAX_ADDRESS)
+                    {
+                        // The size is taken from the record whose address is at or above the
+                        // current end, e.g. address 0x1F00 with 16 bytes gives 0x1F10.
+                        this.MAX_ADDRESS = address+bytecount;
+                    }
+                }
+                line = stream.ReadLine();
+            }
+        }
+
+		public byte[] getNextPacketData() 
+        {
+			return this.getPacketData(this.INDEX++);
+		}
+
+        public byte[] getPacketData(int index)
+        {
+            int blocks = this.BLOCK_SIZE;
+            int help;
+
+            byte[] ret = new byte[blocks];
+            int numOfIndexes = this.DATA.Length/blocks;
+
+            // With 0x2000 bytes and blocks of 3840 there are 2 whole blocks, yet indexes 0..2 are
+            // served; the last one is padded.
+            if(index>numOfIndexes)
+            {
+                // Reaching the end resets INDEX, so the next call to getNextPacketData starts over
+                // from block 0.
+                this.INDEX=0;
+                return null;
+            }
+
+            for (int i = 0; i < this.BLOCK_SIZE; i++)
+            {
+                help = (this.BLOCK_SIZE * index) + i;
+
+                try
+                {
+                    ret[i] = DATA[help];
+                }
+                catch (IndexOutOfRangeException e)
+                {
+                    string message = e.Message;
+                    // Bytes past the end of the image are padded with 0xFF.
+                    ret[i] = 0xFF;
+                }
+            }
+            return ret;
+        }
+
+        public byte[] getStartPacketData()
+        {
+            byte[] ret = new byte[this.BLOCK_SIZE];
+            for (int i = 0; i < this.BLOCK_SIZE; i++)
+            {
+                ret[i] = 0xFF;
+            }
+            // The saved first four bytes go at offset 60, so BLOCK_SIZE must be at least 64.
+            this.START_DATA.CopyTo(ret, 60);
+            return ret;
+        }
+
+        public byte[] getDATA()
+        {
+            return DATA;
+        }
+
+
+        /// <summary>
+        /// Counts differing bytes over the shorter of the two arrays; the length argument is
+        /// overwritten and has no effect.
+        /// </summary>
+        public int checkData(byte[] data, int length) 
+        {
+            int err = 0;
+
+            int l_orig = DATA.Length;
+            int min_length;
+
+            if (l_orig >= data.Length)
+            {
+                min_length = data.Length;
+            }
+            else 
+            {
+                min_length = l_orig;
+            }
+            length = min_length;
+    
+		    for(int i=0; i<length;i++)
+		    {
+			    if(DATA[i]!=data[i])
+			    {
+				    err++;
+			    }
+		    }
+    
+		    return err;
+        }
+
+    }
+}

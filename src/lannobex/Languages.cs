@@ -1,0 +1,117 @@
+using System;
+using System.Collections;
+using System.IO;
+
+namespace lannobex
+{
+    public class Languages: IDisposable
+    {
+        private Hashtable lng;
+
+        public Languages(string lng)
+        {
+            // The language name is lower-cased and looked up as languages\<name>.lng relative to
+            // the working directory.
+            string lang_path = "languages\\" + lng.ToLower() + ".lng";
+            this.lng = new Hashtable();
+            this.loadLanguage(lang_path);
+        }
+
+        public void loadLanguage(string lan)
+        {
+            int line_counter = 0;
+            try
+            {
+                string line;
+                StreamReader file = new StreamReader(lan);
+                line = "";
+                line = file.ReadLine();
+                line_counter = 1;
+
+                while (line != null)
+                {
+                    if (!parseText(line))
+                    {
+                        System.Windows.Forms.MessageBox.Show("Error at language file '" + lan + "' on line " + line_counter + "!", "Warnig");
+                    }
+                    line = file.ReadLine();
+                    line_counter++; // line counter
+                }
+
+                file.Close();
+            }
+            catch (DirectoryNotFoundException ex)
+            {
+                string message = ex.Message;
+                System.Windows.Forms.MessageBox.Show("DIRECTORY with language definition not found!", "Warning");
+            }
+            catch (FileNotFoundException e)
+            {
+                string message = e.Message;
+                System.Windows.Forms.MessageBox.Show("FILE with language definition not found!", "Warning");
+            }
+            catch (Exception g)
+            {
+                string message = g.Message;
+                System.Windows.Forms.MessageBox.Show("FILE with language definition may be corrupted at " + Convert.ToString(line_counter) + " line!", "Warning");
+            }
+        }
+
+        private bool parseText(String s)
+        {
+            // Lines take the form key='text'. Splitting on '=' and on the quote gives key, empty,
+            // text, empty.
+            string[] lala2 = s.Split("='".ToCharArray());
+            if(s.Length==0)
+            {
+                return true;
+            }
+            if (s[0] == '#')
+            {
+                return true;
+            }
+
+
+            if ((lala2[0] != "") && (lala2[2] != ""))
+            {
+                if (lala2[2].Contains("\\n"))
+                {
+                    lala2[2] = lala2[2].Replace("\\n", Environment.NewLine);
+                }
+                // The entry is added before the part count is checked, so a malformed line is
+                // stored and then throws. A repeated key also throws; either way, loading stops at
+                // that line.
+                lng.Add(lala2[0].ToString(), lala2[2].ToString());
+
+                if (lala2.Length != 4)
+                {
+                    throw new Exception();
+                }
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public string text(string key)
+        {
+            if (lng.Contains(key))
+            {
+                // A '~' in the text becomes a space followed by a line break; a missing key
+                // returns the key itself.
+                return lng[key].ToString().Replace("~", " " + Environment.NewLine);
+            }
+            return key;
+        }
+        protected virtual void Dispose(bool disposing)
+        {
+        }
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+    }
+}
