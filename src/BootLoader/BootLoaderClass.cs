@@ -576,10 +576,11 @@ namespace BootLoader
                     byte_packet = packet[i];
 
                     // Counts escaped pairs so the output array matches the number of bytes left
-                    // after unescaping.
+                    // after unescaping; an escaped byte is data and escapes nothing.
                     if ((byte_packet == 0x0F || byte_packet == 0x04 || byte_packet == 0x05) && before == 0x05)
                     {
                         count++;
+                        byte_packet = 0;
                     }
                     before = byte_packet;
                 }
@@ -605,20 +606,18 @@ namespace BootLoader
             }
             j = 0;
             count3 = 0;
-            before = 0;
             try
             {
                 for (int i = count1; i < length - 3; i++)
                 {
                     count3 = i;
-                    // A 0x05 not preceded by 0x05 is an escape, so the byte after it is copied
-                    // instead.
-                    if (packet[i] == 0x05 && before != 0x05)
+                    // Escaped bytes are skipped over, so every 0x05 met here is an escape and the
+                    // byte after it is copied instead.
+                    if (packet[i] == 0x05)
                     {
                         i++;
                     }
                     packet1[j] = packet[i];
-                    before = packet[i];
                     j++;
                 }
             }
