@@ -55,6 +55,8 @@ namespace lannobex
             }
             while (completed == null)
             {
+                // After a warning box the worker's reports are posted to this thread's messages.
+                Application.DoEvents();
                 Thread.Sleep(10);
             }
 
