@@ -48,7 +48,9 @@ namespace lannobex.Tests
         [Fact]
         public void HexFile_serves_padded_blocks_and_the_start_packet()
         {
-            string text = ":050000000102030405EC\n:10004000101112131415161718191A1B1C1D1E1F38\n:00000001FF\n";
+            // The configuration bytes at 0x300000 lie past the image and must not land at 0.
+            string text = ":050000000102030405EC\n:10004000101112131415161718191A1B1C1D1E1F38\n"
+                + ":020000040030CA\n:080000002122232425262728D4\n:00000001FF\n";
             HexFile hex = new HexFile(64, new StreamReader(new MemoryStream(Encoding.ASCII.GetBytes(text))));
 
             byte[] first = hex.getNextPacketData();

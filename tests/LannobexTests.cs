@@ -29,15 +29,16 @@ namespace lannobex.Tests
         }
 
         [Fact]
-        public void Languages_gives_texts_with_line_breaks_and_a_missing_key_as_itself()
+        public void Languages_gives_texts_with_quotes_and_line_breaks_and_a_missing_key_as_itself()
         {
             Languages texts = new Languages("English");
             Assert.Equal("Error 4: the firmware read back from the robot differs from the hex file.", texts.text("result4"));
             Assert.Equal("result7", texts.text("result7"));
 
             string own = Path.GetTempFileName();
-            File.WriteAllText(own, "# breaks\nbreaks='one\\ntwo~three'\n");
+            File.WriteAllText(own, "# breaks\nquote='the robot's id=7'\nbreaks='one\\ntwo~three'\n");
             texts.loadLanguage(own);
+            Assert.Equal("the robot's id=7", texts.text("quote"));
             Assert.Equal("one" + Environment.NewLine + "two " + Environment.NewLine + "three", texts.text("breaks"));
         }
 

@@ -396,7 +396,8 @@ namespace BootLoader
             }
             catch (Exception exception)
             {
-                // If the comparison throws, hex_check stays 0, so the step still reports success.
+                // If the comparison throws, nothing was verified, so the step fails.
+                hex_check = 1;
                 log(null,0,"KONTROLA CHYBA ->");
 
                 check_data = tmp_packet;

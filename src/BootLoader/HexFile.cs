@@ -38,17 +38,25 @@ namespace BootLoader
             string line;
             StreamReader stream = this.stream;
             stream.BaseStream.Seek(0, SeekOrigin.Begin);
+            int upper = 0;
 
             line = stream.ReadLine();
             while (line != null) 
             {
                 int bytecount = int.Parse(line.Substring(1, 2),System.Globalization.NumberStyles.HexNumber);
-			    int address = int.Parse(line.Substring(3, 4),System.Globalization.NumberStyles.HexNumber);
+			    int address = upper + int.Parse(line.Substring(3, 4),System.Globalization.NumberStyles.HexNumber);
                 string recordtype;
 
-			    // Only data records (type 00) are stored; extended-address and end records are
-			    // skipped, so addresses cannot go past 0xFFFF.
-			    if (String.Compare(line.Substring(7,2),"00")==0) 
+                // Extended segment (02) and linear (04) address records set the base of the records
+                // that follow; any base past the first 64 KiB counts as 0x10000.
+                if (String.Compare(line.Substring(7, 2), "02") == 0 || String.Compare(line.Substring(7, 2), "04") == 0)
+                {
+                    upper = (int)Math.Min((long)int.Parse(line.Substring(9, 4), System.Globalization.NumberStyles.HexNumber) << (line[8] == '2' ? 4 : 16), 0x10000);
+                }
+
+			    // Only data records (type 00) up to 0xFFFF are stored; data placed higher, such as
+			    // configuration bytes, and end records are skipped.
+			    if (String.Compare(line.Substring(7,2),"00")==0 && address <= 0xFFFF) 
 			    {
 				    recordtype=line.Substring(9,bytecount*2);
 				    int j=0;
@@ -74,16 +82,22 @@ namespace BootLoader
         {
             string line;
 		    StreamReader stream = this.stream;
-            int bytecount, address;
+            int bytecount, address, upper = 0;
 
             stream.BaseStream.Seek(0, SeekOrigin.Begin);
             line = stream.ReadLine();
             while (line != null)
             {
-                if (String.Compare(line.Substring(7, 2), "00") == 0)
+                // Extended segment (02) and linear (04) address records set the base of the records
+                // that follow; any base past the first 64 KiB counts as 0x10000.
+                if (String.Compare(line.Substring(7, 2), "02") == 0 || String.Compare(line.Substring(7, 2), "04") == 0)
+                {
+                    upper = (int)Math.Min((long)int.Parse(line.Substring(9, 4), System.Globalization.NumberStyles.HexNumber) << (line[8] == '2' ? 4 : 16), 0x10000);
+                }
+                address = upper + int.Parse(line.Substring(3, 4), System.Globalization.NumberStyles.HexNumber);
+                if (String.Compare(line.Substring(7, 2), "00") == 0 && address <= 0xFFFF)
                 {
                     bytecount = int.Parse(line.Substring(1, 2), System.Globalization.NumberStyles.HexNumber);
-                    address = int.Parse(line.Substring(3, 4), System.Globalization.NumberStyles.HexNumber);
 
                     if (address >= this.MAX_ADDRESS)
                     {

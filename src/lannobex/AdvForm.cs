@@ -21,10 +21,12 @@ namespace lannobex
             InitializeComponent();
             try
             {
-                WebClient wc_obj = new WebClient();
-                // Any download or decode failure is shown in a message box and the form stays up
-                // with no background image.
-                this.BackgroundImage = Image.FromStream(wc_obj.OpenRead(pic_path));
+                using (WebClient wc_obj = new WebClient())
+                {
+                    // Any download or decode failure is shown in a message box and the form stays
+                    // up with no background image.
+                    this.BackgroundImage = Image.FromStream(wc_obj.OpenRead(pic_path));
+                }
             }
             catch (Exception ex)
             {

@@ -20,10 +20,11 @@ namespace lannobex
         public void loadLanguage(string lan)
         {
             int line_counter = 0;
+            StreamReader file = null;
             try
             {
                 string line;
-                StreamReader file = new StreamReader(lan);
+                file = new StreamReader(lan);
                 line = "";
                 line = file.ReadLine();
                 line_counter = 1;
@@ -37,8 +38,6 @@ namespace lannobex
                     line = file.ReadLine();
                     line_counter++; // line counter
                 }
-
-                file.Close();
             }
             catch (DirectoryNotFoundException ex)
             {
@@ -55,13 +54,26 @@ namespace lannobex
                 string message = g.Message;
                 System.Windows.Forms.MessageBox.Show("FILE with language definition may be corrupted at " + Convert.ToString(line_counter) + " line!", "Warning");
             }
+            finally
+            {
+                if (file != null)
+                {
+                    file.Close();
+                }
+            }
         }
 
         private bool parseText(String s)
         {
             // Lines take the form key='text'. Splitting on '=' and on the quote gives key, empty,
-            // text, empty.
+            // text, empty. Where the line has =' and a closing quote, it is cut there and at its last
+            // quote instead, so the text may hold '=' and quotes.
             string[] lala2 = s.Split("='".ToCharArray());
+            int open = s.IndexOf("='"), close = s.LastIndexOf('\'');
+            if (open >= 0 && close > open + 1)
+            {
+                lala2 = new string[] { s.Substring(0, open), "", s.Substring(open + 2, close - open - 2), s.Substring(close + 1) };
+            }
             if(s.Length==0)
             {
                 return true;
@@ -72,7 +84,7 @@ namespace lannobex
             }
 
 
-            if ((lala2[0] != "") && (lala2[2] != ""))
+            if ((lala2.Length > 2) && (lala2[0] != "") && (lala2[2] != ""))
             {
                 if (lala2[2].Contains("\\n"))
                 {
