@@ -47,12 +47,7 @@ namespace BootLoader
 			    int address = upper + int.Parse(line.Substring(3, 4),System.Globalization.NumberStyles.HexNumber);
                 string recordtype;
 
-                // Extended segment (02) and linear (04) address records set the base of the records
-                // that follow; any base past the first 64 KiB counts as 0x10000.
-                if (String.Compare(line.Substring(7, 2), "02") == 0 || String.Compare(line.Substring(7, 2), "04") == 0)
-                {
-                    upper = (int)Math.Min((long)int.Parse(line.Substring(9, 4), System.Globalization.NumberStyles.HexNumber) << (line[8] == '2' ? 4 : 16), 0x10000);
-                }
+                upper = getUpperAddress(line, upper);
 
 			    // Only data records (type 00) up to 0xFFFF are stored; data placed higher, such as
 			    // configuration bytes, and end records are skipped.
@@ -88,12 +83,7 @@ namespace BootLoader
             line = stream.ReadLine();
             while (line != null)
             {
-                // Extended segment (02) and linear (04) address records set the base of the records
-                // that follow; any base past the first 64 KiB counts as 0x10000.
-                if (String.Compare(line.Substring(7, 2), "02") == 0 || String.Compare(line.Substring(7, 2), "04") == 0)
-                {
-                    upper = (int)Math.Min((long)int.Parse(line.Substring(9, 4), System.Globalization.NumberStyles.HexNumber) << (line[8] == '2' ? 4 : 16), 0x10000);
-                }
+                upper = getUpperAddress(line, upper);
                 address = upper + int.Parse(line.Substring(3, 4), System.Globalization.NumberStyles.HexNumber);
                 if (String.Compare(line.Substring(7, 2), "00") == 0 && address <= 0xFFFF)
                 {
@@ -108,6 +98,19 @@ namespace BootLoader
                 }
                 line = stream.ReadLine();
             }
+        }
+
+        /// <summary>
+        /// Extended segment (02) and linear (04) address records set the base of the records that
+        /// follow; any base past the first 64 KiB counts as 0x10000. Other records keep upper.
+        /// </summary>
+        private static int getUpperAddress(string line, int upper)
+        {
+            if (String.Compare(line.Substring(7, 2), "02") == 0 || String.Compare(line.Substring(7, 2), "04") == 0)
+            {
+                return (int)Math.Min((long)int.Parse(line.Substring(9, 4), System.Globalization.NumberStyles.HexNumber) << (line[8] == '2' ? 4 : 16), 0x10000);
+            }
+            return upper;
         }
 
 		public byte[] getNextPacketData() 
