@@ -39,15 +39,14 @@ namespace BootLoader
             {
                 bw.ReportProgress(percent);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string message=ex.Message;
                 return -1;
             }
             
             text = new byte [] {0x23,0x42,0x4F,0x4F,0x54,0x5F,0x4D,0x4F,0x44,0x45,0x23};
 
-            usb.FTWrite(text, 11);
+            usb.FTWrite(text, text.Length);
             Thread.Sleep(300);
             usb.FTSetBreakOn();
             // The timing between break on and break off is part of the handshake; the delays come
@@ -78,9 +77,8 @@ namespace BootLoader
             // passed on from FTRead.
             if ((count = usb.FTRead(100)) > 0)
             {
-                byte[] dataa = usb.getData();
-                buf_in = dataa;
-                log(dataa, count, "NACTENO");
+                buf_in = usb.getData();
+                log(buf_in, count, "NACTENO");
                 return count;
             }
             else if (count == 0)
@@ -99,15 +97,12 @@ namespace BootLoader
         /// </summary>
         public int btl_clear(Byte HIGH, Byte LOW, Byte BLOCK, uint BLOCK_SIZE)
         {
-            byte[] text;
             int count;
             percent = 5;
-            byte[] dataa;
 
-            bw.ReportProgress(5);
-            ushort MEMORY_SIZE = (ushort)(((uint)HIGH << 8) | LOW);
+            bw.ReportProgress(percent);
+            ushort MEMORY_SIZE = (ushort)((HIGH << 8) | LOW);
             ushort BYTES_SEND;
-            ushort MEMORY_SIZE_CLEAR;
 
             bool check = true;
 
@@ -120,18 +115,16 @@ namespace BootLoader
                 check = MEMORY_SIZE != 0 && check;
 
                 // The step is cast to ushort, so a product above 65535 wraps around.
-                if ((uint)MEMORY_SIZE >= (uint)(ushort)(BLOCK * BLOCK_SIZE))
+                if (MEMORY_SIZE >= (ushort)(BLOCK * BLOCK_SIZE))
                 {
                     // Each packet carries the remaining size rather than the step; the step only
                     // decides how much is left for the next packet.
                     BYTES_SEND = MEMORY_SIZE;
-                    MEMORY_SIZE_CLEAR= (ushort)(MEMORY_SIZE- (ushort)(BLOCK * BLOCK_SIZE));
-                    MEMORY_SIZE = MEMORY_SIZE_CLEAR;
+                    MEMORY_SIZE = (ushort)(MEMORY_SIZE - (ushort)(BLOCK * BLOCK_SIZE));
                 }
                 else 
                 {
                     BYTES_SEND = MEMORY_SIZE;
-                    MEMORY_SIZE_CLEAR= 0;
                     MEMORY_SIZE = 0;
                 }
                 
@@ -144,7 +137,7 @@ namespace BootLoader
                 packet[0] = 0x0F;
                 packet[1] = 0x03;
                 // Low byte first, then the high byte.
-                packet[2] = (byte)(BYTES_SEND << 8 >> 8);
+                packet[2] = (byte)BYTES_SEND;
                 packet[3] = (byte)(BYTES_SEND >> 8);
                 packet[4] = 0;
                 packet[5] = 0;
@@ -153,9 +146,8 @@ namespace BootLoader
                 packet[8] = 0;
                 packet[9] = 0x04;
 
-                text=dle_packet(packet, 10);
-                tmp_packet=text;
-                log(text, text.Length, "ZAPSANO");
+                tmp_packet = dle_packet(packet, 10);
+                log(tmp_packet, tmp_packet.Length, "ZAPSANO");
                 usb.FTWrite(tmp_packet, tmp_packet.Length);
                 if ((count = usb.FTRead(100)) == -12345)
                 {
@@ -169,9 +161,8 @@ namespace BootLoader
                 }
                 else
                 {
-                    dataa = usb.getData();
-                    buf_in = dataa;
-                    log(dataa, count, "NACTENO");
+                    buf_in = usb.getData();
+                    log(buf_in, count, "NACTENO");
                 }
             } while (check);
             return count;
@@ -186,9 +177,8 @@ namespace BootLoader
             int count = 0;
 
             percent = 30;
-            byte [] dataa;
 
-            bw.ReportProgress(30);
+            bw.ReportProgress(percent);
 
             int add_address = 0;
 
@@ -225,9 +215,8 @@ namespace BootLoader
 
                 tmp_packet = dle_packet(packet, BLOCK_SIZE + 10);
 
-                byte[] text=tmp_packet;
-                usb.FTWrite(text, text.Length);
-                log(text, text.Length, "ZAPSANO");
+                usb.FTWrite(tmp_packet, tmp_packet.Length);
+                log(tmp_packet, tmp_packet.Length, "ZAPSANO");
 
                 if ((count = usb.FTRead(100)) == -12345)
                 {
@@ -241,9 +230,8 @@ namespace BootLoader
                 }
                 else
                 {
-                    dataa = usb.getData();
-                    buf_in = dataa;
-                    log(dataa, count, "NACTENO");
+                    buf_in = usb.getData();
+                    log(buf_in, count, "NACTENO");
                 }
 
                 add_address += BLOCK_SIZE;
@@ -262,8 +250,6 @@ namespace BootLoader
         public int btl_write_start(int BLOCK_SIZE)
         {
             int count = 0;
-            byte[] text;
-            byte[] dataa;
             percent = 98;
 
             bw.ReportProgress(percent);
@@ -292,9 +278,8 @@ namespace BootLoader
 
             tmp_packet = dle_packet(packet, BLOCK_SIZE + 10);
 
-            text=tmp_packet;
-            usb.FTWrite(text, text.Length);
-            log(text, text.Length, "ZAPSANO");
+            usb.FTWrite(tmp_packet, tmp_packet.Length);
+            log(tmp_packet, tmp_packet.Length, "ZAPSANO");
             
             if ((count = usb.FTRead(100)) == -12345)
             {
@@ -308,9 +293,8 @@ namespace BootLoader
             }
             else
             {
-                dataa = usb.getData();
-                buf_in = dataa;
-                log(dataa, count, "NACTENO");
+                buf_in = usb.getData();
+                log(buf_in, count, "NACTENO");
             }
 
             return count;
@@ -324,12 +308,9 @@ namespace BootLoader
         {
             int count;
 
-            byte[] dataa;
-            byte[] text;
-
             percent = 85;
 
-            bw.ReportProgress(85);
+            bw.ReportProgress(percent);
 
             if (!wait_for_0F())
             {
@@ -350,8 +331,7 @@ namespace BootLoader
 
             tmp_packet = dle_packet(packet, 11);
             usb.FTWrite(tmp_packet, tmp_packet.Length);
-            text=tmp_packet;
-            log(text, text.Length, "ZAPSANO");
+            log(tmp_packet, tmp_packet.Length, "ZAPSANO");
 
             if ((count= usb.FTRead(100)) == -12345)
             {
@@ -367,32 +347,26 @@ namespace BootLoader
             {
                 percent = 90;
                 bw.ReportProgress(percent);
-                dataa = usb.getData();
-                buf_in = dataa;
+                buf_in = usb.getData();
 
-                log(dataa, count, "NACTENO");
+                log(buf_in, count, "NACTENO");
             }     
 
                
             // Removes framing and escape bytes before the comparison.
-            byte[] get_clean_data_buff = get_clean_data(buf_in, count);
-
-            tmp_packet = get_clean_data_buff;
-            log(get_clean_data_buff, get_clean_data_buff.Length, "CLEAN DATA");
+            tmp_packet = get_clean_data(buf_in, count);
+            log(tmp_packet, tmp_packet.Length, "CLEAN DATA");
             
             
 
-            byte[] getData = hex.getDATA();
-            tmp_data = getData;
+            tmp_data = hex.getDATA();
 
-            log(getData, getData.Length, "ORIGINAL DATA");  
+            log(tmp_data, tmp_data.Length, "ORIGINAL DATA");  
             int hex_check = 0;
-            byte[] check_data;
 
             try
             {
-                check_data=tmp_packet;
-                hex_check = hex.checkData(check_data, check_data.Length);
+                hex_check = hex.checkData(tmp_packet, tmp_packet.Length);
             }
             catch (Exception exception)
             {
@@ -400,11 +374,9 @@ namespace BootLoader
                 hex_check = 1;
                 log(null,0,"KONTROLA CHYBA ->");
 
-                check_data = tmp_packet;
-                log(check_data, check_data.Length, "KONTROLA CHYBA PRECTENO: ");
-                byte[] common_data=hex.getDATA();
-                tmp_packet = common_data;
-                log(common_data, common_data.Length, "KONTROLA CHYBA v DATA: ");
+                log(tmp_packet, tmp_packet.Length, "KONTROLA CHYBA PRECTENO: ");
+                tmp_packet = hex.getDATA();
+                log(tmp_packet, tmp_packet.Length, "KONTROLA CHYBA v DATA: ");
                 log(null, 0, "KONTROLA CHYBA EXCEPTION ->" + exception.Message);
             }
 
@@ -505,14 +477,7 @@ namespace BootLoader
 
                     if (spec_char == 0x0F || spec_char == 0x04 || spec_char == 0x05)
                     {
-                        int k, l;
-                        if (i == 0) k = 0;
-                        else k = 1;
-
-                        if (i == length - 1) l = 0;
-                        else l = 1;
-
-                        if (l * k != 0)
+                        if (i != 0 && i != length - 1)
                         {
                             packet1[i + j] = 0x05;
                             j += 1;
