@@ -421,10 +421,10 @@ namespace BootLoader
         /// </summary>
         private byte[] dle_packet(byte[] packet, int length)
         {
-            int j, count3;
+            int j, position;
             byte byte_packet;
             
-            byte[] packet1 = null;
+            byte[] escaped = null;
 
             log(null, 0, "DEBUG_DLE - START");
             log(null,0, "DEBUG_DLE - VSTUP POLE O DELCE: " + Convert.ToString(length));
@@ -456,7 +456,7 @@ namespace BootLoader
 
             try
             {
-                packet1 = new byte[count + length];
+                escaped = new byte[count + length];
             }
             catch (Exception exc)
             {
@@ -466,41 +466,41 @@ namespace BootLoader
 
             log(null,0, "DEBUG_DLE - POMOCNE POLE ZALOZENO OK");
             j = 0;
-            count3 = 0;
+            position = 0;
 
             try
             {
                 for (int i = 0; i < length; i++)
                 {
-                    count3 = i;
+                    position = i;
                     byte spec_char = packet[i];
 
                     if (spec_char == 0x0F || spec_char == 0x04 || spec_char == 0x05)
                     {
                         if (i != 0 && i != length - 1)
                         {
-                            packet1[i + j] = 0x05;
+                            escaped[i + j] = 0x05;
                             j += 1;
-                            packet1[i + j] = packet[i];
+                            escaped[i + j] = packet[i];
                         }
                         else
                         {
-                            packet1[i + j] = spec_char;
+                            escaped[i + j] = spec_char;
                         }
                     }
                     else
                     {
-                        packet1[i + j] = spec_char;
+                        escaped[i + j] = spec_char;
                     }
                 }
             }
             catch (Exception exc)
             {
-                log(null,0, "DEBUG_DLE - CHYBA V PREVODU - POZICE: " + Convert.ToString(count3));
+                log(null,0, "DEBUG_DLE - CHYBA V PREVODU - POZICE: " + Convert.ToString(position));
                 log(null,0, "DEBUG_DLE - EXCEPTION: " + exc.Message);
             }
 
-            return packet1;
+            return escaped;
         }
 
         /// <summary>
@@ -510,21 +510,21 @@ namespace BootLoader
         private byte[] get_clean_data(byte[] packet, int length)
         {
 
-            int count1, j, count3;
+            int leading_0F, j, position;
             int count = 0;
             byte byte_packet;
-            byte[] packet1 = null;
+            byte[] clean = null;
 
             log(null, 0, "DEBUG_CLEAN - START");
             log(null, 0, "DEBUG_CLEAN - VSTUP POLE O DELCE: " + Convert.ToString(length));
 
-            count1 = 0;
+            leading_0F = 0;
 
             try
             {
                 for (int i = 0; (i < length - 3) && (packet[i] == 0x0F); i++)
                 {
-                    count1++;
+                    leading_0F++;
                 }
             }
             catch (Exception exc)
@@ -562,7 +562,7 @@ namespace BootLoader
 
             try
             {
-                packet1 = new byte[length - count1 - count - 3];
+                clean = new byte[length - leading_0F - count - 3];
             }
             catch (Exception exc)
             {
@@ -571,31 +571,31 @@ namespace BootLoader
                 MessageBox.Show("NASTALA CHYBA 2 - UKONCETE PROGRAM A LOG ODESLETE PROSIM EMAILEM K ANALYZE...");
             }
             j = 0;
-            count3 = 0;
+            position = 0;
             try
             {
-                for (int i = count1; i < length - 3; i++)
+                for (int i = leading_0F; i < length - 3; i++)
                 {
-                    count3 = i;
+                    position = i;
                     // Escaped bytes are skipped over, so every 0x05 met here is an escape and the
                     // byte after it is copied instead.
                     if (packet[i] == 0x05)
                     {
                         i++;
                     }
-                    packet1[j] = packet[i];
+                    clean[j] = packet[i];
                     j++;
                 }
             }
             catch (Exception exc)
             {
-                log(null, 0, "DEBUG_CLEAN - CHYBA V PREVODU - POZICE: " + Convert.ToString(count3));
+                log(null, 0, "DEBUG_CLEAN - CHYBA V PREVODU - POZICE: " + Convert.ToString(position));
                 log(null, 0, "DEBUG_CLEAN - EXCEPTION: " + exc.Message);
                 MessageBox.Show("NASTALA CHYBA 3 - UKONCETE PROGRAM A LOG ODESLETE PROSIM EMAILEM K ANALYZE...");
 
             }
 
-            return packet1;
+            return clean;
 
         }
 
