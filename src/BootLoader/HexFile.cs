@@ -13,10 +13,10 @@ namespace BootLoader
         private StreamReader stream;
         private byte[] DATA, START_DATA;
         
-        public HexFile(int blocks, StreamReader stream)
+        public HexFile(int block_size, StreamReader stream)
         {
 
-            this.BLOCK_SIZE = blocks;
+            this.BLOCK_SIZE = block_size;
             this.stream = stream;
             this.INDEX = 0;
             this.START_DATA = new byte[4];
@@ -36,7 +36,6 @@ namespace BootLoader
         private void ParseFile() 
         {
             string line;
-            StreamReader stream = this.stream;
             stream.BaseStream.Seek(0, SeekOrigin.Begin);
             int upper = 0;
 
@@ -45,7 +44,7 @@ namespace BootLoader
             {
                 int bytecount = int.Parse(line.Substring(1, 2),System.Globalization.NumberStyles.HexNumber);
 			    int address = upper + int.Parse(line.Substring(3, 4),System.Globalization.NumberStyles.HexNumber);
-                string recordtype;
+                string recorddata;
 
                 upper = getUpperAddress(line, upper);
 
@@ -53,11 +52,11 @@ namespace BootLoader
 			    // configuration bytes, and end records are skipped.
 			    if (String.Compare(line.Substring(7,2),"00")==0 && address <= 0xFFFF) 
 			    {
-				    recordtype=line.Substring(9,bytecount*2);
+				    recorddata=line.Substring(9,bytecount*2);
 				    int j=0;
-				    for (int i=0; i < recordtype.Length; i+=2)
+				    for (int i=0; i < recorddata.Length; i+=2)
 				    {
-					    DATA[address+j]=Convert.ToByte(int.Parse(recordtype.Substring(i,2),System.Globalization.NumberStyles.HexNumber));
+					    DATA[address+j]=Convert.ToByte(int.Parse(recorddata.Substring(i,2),System.Globalization.NumberStyles.HexNumber));
 					    j++;
 				    }
 			    }
@@ -76,7 +75,6 @@ namespace BootLoader
         private void setMaxAddress() 
         {
             string line;
-		    StreamReader stream = this.stream;
             int bytecount, address, upper = 0;
 
             stream.BaseStream.Seek(0, SeekOrigin.Begin);
@@ -120,11 +118,10 @@ namespace BootLoader
 
         public byte[] getPacketData(int index)
         {
-            int blocks = this.BLOCK_SIZE;
-            int help;
+            int position;
 
-            byte[] ret = new byte[blocks];
-            int numOfIndexes = this.DATA.Length/blocks;
+            byte[] ret = new byte[this.BLOCK_SIZE];
+            int numOfIndexes = this.DATA.Length/this.BLOCK_SIZE;
 
             // With 0x2000 bytes and blocks of 3840 there are 2 whole blocks, yet indexes 0..2 are
             // served; the last one is padded.
@@ -138,15 +135,14 @@ namespace BootLoader
 
             for (int i = 0; i < this.BLOCK_SIZE; i++)
             {
-                help = (this.BLOCK_SIZE * index) + i;
+                position = (this.BLOCK_SIZE * index) + i;
 
                 try
                 {
-                    ret[i] = DATA[help];
+                    ret[i] = DATA[position];
                 }
-                catch (IndexOutOfRangeException e)
+                catch (IndexOutOfRangeException)
                 {
-                    string message = e.Message;
                     // Bytes past the end of the image are padded with 0xFF.
                     ret[i] = 0xFF;
                 }
