@@ -8,11 +8,11 @@ namespace lannobex
     {
         private Hashtable lng;
 
-        public Languages(string lng)
+        public Languages(string language)
         {
             // The language name is lower-cased and looked up as languages\<name>.lng relative to
             // the working directory.
-            string lang_path = "languages\\" + lng.ToLower() + ".lng";
+            string lang_path = "languages\\" + language.ToLower() + ".lng";
             this.lng = new Hashtable();
             this.loadLanguage(lang_path);
         }
@@ -25,7 +25,6 @@ namespace lannobex
             {
                 string line;
                 file = new StreamReader(lan);
-                line = "";
                 line = file.ReadLine();
                 line_counter = 1;
 
@@ -39,19 +38,16 @@ namespace lannobex
                     line_counter++; // line counter
                 }
             }
-            catch (DirectoryNotFoundException ex)
+            catch (DirectoryNotFoundException)
             {
-                string message = ex.Message;
                 System.Windows.Forms.MessageBox.Show("DIRECTORY with language definition not found!", "Warning");
             }
-            catch (FileNotFoundException e)
+            catch (FileNotFoundException)
             {
-                string message = e.Message;
                 System.Windows.Forms.MessageBox.Show("FILE with language definition not found!", "Warning");
             }
-            catch (Exception g)
+            catch (Exception)
             {
-                string message = g.Message;
                 System.Windows.Forms.MessageBox.Show("FILE with language definition may be corrupted at " + Convert.ToString(line_counter) + " line!", "Warning");
             }
             finally
@@ -68,11 +64,11 @@ namespace lannobex
             // Lines take the form key='text'. Splitting on '=' and on the quote gives key, empty,
             // text, empty. Where the line has =' and a closing quote, it is cut there and at its last
             // quote instead, so the text may hold '=' and quotes.
-            string[] lala2 = s.Split("='".ToCharArray());
+            string[] parts = s.Split("='".ToCharArray());
             int open = s.IndexOf("='"), close = s.LastIndexOf('\'');
             if (open >= 0 && close > open + 1)
             {
-                lala2 = new string[] { s.Substring(0, open), "", s.Substring(open + 2, close - open - 2), s.Substring(close + 1) };
+                parts = new string[] { s.Substring(0, open), "", s.Substring(open + 2, close - open - 2), s.Substring(close + 1) };
             }
             if(s.Length==0)
             {
@@ -84,18 +80,18 @@ namespace lannobex
             }
 
 
-            if ((lala2.Length > 2) && (lala2[0] != "") && (lala2[2] != ""))
+            if ((parts.Length > 2) && (parts[0] != "") && (parts[2] != ""))
             {
-                if (lala2[2].Contains("\\n"))
+                if (parts[2].Contains("\\n"))
                 {
-                    lala2[2] = lala2[2].Replace("\\n", Environment.NewLine);
+                    parts[2] = parts[2].Replace("\\n", Environment.NewLine);
                 }
                 // The entry is added before the part count is checked, so a malformed line is
                 // stored and then throws. A repeated key also throws; either way, loading stops at
                 // that line.
-                lng.Add(lala2[0].ToString(), lala2[2].ToString());
+                lng.Add(parts[0].ToString(), parts[2].ToString());
 
-                if (lala2.Length != 4)
+                if (parts.Length != 4)
                 {
                     throw new Exception();
                 }
